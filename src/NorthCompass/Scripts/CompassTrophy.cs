@@ -34,7 +34,7 @@ namespace NorthCompassMod
         [HarmonyPostfix]
         private static void Postfix(List<string> __result)
         {
-            __result?.Remove("NorthCompassMod_Compass");
+            __result?.Remove(NorthCompassPlugin.PrefabName);
         }
     }
 

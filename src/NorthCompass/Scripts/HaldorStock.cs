@@ -66,9 +66,9 @@ namespace NorthCompassMod
         [HarmonyPostfix]
         private static void Postfix(Trader __instance, List<Trader.TradeItem> __result)
         {
-            if (__result == null || __instance == null || __instance.m_name != "$npc_haldor") return;
+            if (__result == null || __instance == null || __instance.m_name != HaldorStock.HaldorNameToken) return;
             if (!NorthCompassPlugin.SoldByHaldor.Value || ObjectDB.instance == null) return;
-            GameObject prefab = ObjectDB.instance.GetItemPrefab("NorthCompassMod_Compass");
+            GameObject prefab = ObjectDB.instance.GetItemPrefab(NorthCompassPlugin.PrefabName);
             var compassDrop = prefab != null ? prefab.GetComponent<ItemDrop>() : null;
             if (compassDrop == null) return;
             // Already listed.
